@@ -911,7 +911,7 @@ namespace WPManager
 					Utility.GotoEnd(this.textBoxOutputIns);
 					foreach(DWPControl control in this.tabControlDWP.TabPages)
 					{
-						if(control.WPStyle==WPStyle.DWP)
+						if(control.WPStyle==WebPartStyle.SharePoint)
 						{
 							GenerateFile.GenerateDwp(control);
 						}
