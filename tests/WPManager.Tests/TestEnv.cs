@@ -1,6 +1,10 @@
 using System;
+using System.CodeDom.Compiler;
 using System.IO;
 using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.CSharp;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -47,6 +51,46 @@ namespace WPManager.Tests
         public static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        public static void SetField(object owner, string name, object value)
+        {
+            owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(owner, value);
+        }
+
+        /// <summary>Runs one of the window's event handlers, as a click does.</summary>
+        public static void Click(object owner, string handler, EventArgs e = null)
+        {
+            owner.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(owner, new object[] { owner, e ?? EventArgs.Empty });
+        }
+
+        /// <summary>
+        /// Shows the window, so Load runs, then points its WebParts folder and log at dir. Waits
+        /// until Load's listing of the installed packs has filled the Uninstall list.
+        /// </summary>
+        public static WPManageForm OpenForm(string dir)
+        {
+            WPManageForm form = new WPManageForm();
+            form.Show();
+            SetField(form, "cabPath", dir);
+            SetField(form, "logFileName", Path.Combine(dir, "manage.log"));
+            CheckedListBox list = Field<CheckedListBox>(form, "checkedListBoxWP");
+            for (int i = 0; i < 100 && list.Items.Count == 0; i++)
+            {
+                Thread.Sleep(50);
+                Application.DoEvents();
+            }
+            return form;
+        }
+
+        /// <summary>Compiles Data/Parts.cs, the sample web part assembly, into dir.</summary>
+        public static string BuildParts(string dir)
+        {
+            string baseDir = AppDomain.CurrentDomain.BaseDirectory;
+            CompilerParameters options = new CompilerParameters(new[] { "System.dll", "System.Web.dll", Path.Combine(baseDir, "Microsoft.SharePoint.dll") }, Path.Combine(dir, "Parts.dll"));
+            CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromFile(options, Path.Combine(baseDir, "Data", "Parts.cs"));
+            Assert.Empty(results.Errors);
+            return results.PathToAssembly;
         }
     }
 }
