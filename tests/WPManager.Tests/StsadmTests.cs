@@ -9,8 +9,7 @@ namespace WPManager.Tests
         public void AnInstalledCabIsListedAndUninstallingTheListedLineRemovesIt()
         {
             TestEnv.Init();
-            string cab = Path.Combine(TestEnv.NewTempDir(), "Parts.cab");
-            File.WriteAllText(cab, "");
+            string cab = TestEnv.EmptyFile("Parts.cab");
             string output, error;
 
             Assert.Equal(0, Stsadm.AddWebPartByCab(cab, true, false, "http://ignored", out output, out error));
@@ -30,8 +29,7 @@ namespace WPManager.Tests
         public void ASolutionThatFailsToDeployIsRolledBack()
         {
             TestEnv.Init();
-            string wsp = Path.Combine(TestEnv.NewTempDir(), "Parts.wsp");
-            File.WriteAllText(wsp, "");
+            string wsp = TestEnv.EmptyFile("Parts.wsp");
             string output, error;
 
             Assert.Equal(0, Stsadm.AddSolution(wsp, out output, out error));

@@ -36,6 +36,14 @@ namespace WPManager.Tests
             return dir;
         }
 
+        /// <summary>An empty file of that name in a new folder, for the admin tool to find.</summary>
+        public static string EmptyFile(string name)
+        {
+            string file = Path.Combine(NewTempDir(), name);
+            File.WriteAllText(file, "");
+            return file;
+        }
+
         public static void Init()
         {
             string stubs = Path.Combine(Root, "stubs");

@@ -19,8 +19,7 @@ namespace WPManager.Tests
         public void StartShowsTabsAboutTextAndInstalledPacks()
         {
             TestEnv.Init();
-            string cab = Path.Combine(TestEnv.NewTempDir(), "Parts.cab");
-            File.WriteAllText(cab, "");
+            string cab = TestEnv.EmptyFile("Parts.cab");
             string output, error;
             Assert.Equal(0, Stsadm.AddWebPartByCab(cab, false, true, "http://one", out output, out error));
 
@@ -77,8 +76,7 @@ namespace WPManager.Tests
         public void InstallingACabAsItIsToOneSiteInTheGacResetsIis()
         {
             TestEnv.Init();
-            string cab = Path.Combine(TestEnv.NewTempDir(), "Ready.cab");
-            File.WriteAllText(cab, "");
+            string cab = TestEnv.EmptyFile("Ready.cab");
 
             using (WPManageForm form = TestEnv.OpenForm(TestEnv.NewTempDir()))
             {
@@ -102,8 +100,7 @@ namespace WPManager.Tests
         public void InstallingASolutionAddsAndDeploysItAndFailsWhenAlreadyAdded()
         {
             TestEnv.Init();
-            string wsp = Path.Combine(TestEnv.NewTempDir(), "Parts.wsp");
-            File.WriteAllText(wsp, "");
+            string wsp = TestEnv.EmptyFile("Parts.wsp");
 
             using (WPManageForm form = TestEnv.OpenForm(TestEnv.NewTempDir()))
             {
@@ -128,8 +125,7 @@ namespace WPManager.Tests
         public void UninstallRemovesTheCheckedPacksAndTellsWhenOneFailed()
         {
             TestEnv.Init();
-            string cab = Path.Combine(TestEnv.NewTempDir(), "Parts.cab");
-            File.WriteAllText(cab, "");
+            string cab = TestEnv.EmptyFile("Parts.cab");
             string output, error;
             Stsadm.AddWebPartByCab(cab, false, true, "http://one", out output, out error);
             Stsadm.AddWebPartByCab(cab, false, true, "http://two", out output, out error);
