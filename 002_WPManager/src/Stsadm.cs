@@ -6,6 +6,7 @@
  */
 using System;
 using System.Diagnostics;
+using System.Threading.Tasks;
 
 namespace WPManager
 {
@@ -19,24 +20,29 @@ namespace WPManager
                                         + "\\Common Files\\Microsoft Shared\\web server extensions\\12\\BIN\\stsadm.exe";
         private static int Run(string args, out string output, out string error)
         {
-            Process process = new Process();
-            ProcessStartInfo startinfo = new ProcessStartInfo(StsadmPath, args);
+            using (Process process = new Process())
+            {
+                ProcessStartInfo startinfo = new ProcessStartInfo(StsadmPath, args);
 
-            startinfo.UseShellExecute = false;
-            startinfo.RedirectStandardOutput = true;
-            startinfo.RedirectStandardError = true;
-            startinfo.WindowStyle = ProcessWindowStyle.Hidden;
-            startinfo.CreateNoWindow = true;
+                startinfo.UseShellExecute = false;
+                startinfo.RedirectStandardOutput = true;
+                startinfo.RedirectStandardError = true;
+                startinfo.WindowStyle = ProcessWindowStyle.Hidden;
+                startinfo.CreateNoWindow = true;
 
-            process.StartInfo = startinfo;
-            process.Start();
+                process.StartInfo = startinfo;
+                process.Start();
 
-            output = process.StandardOutput.ReadToEnd().Trim();
-            error = process.StandardError.ReadToEnd().Trim();
+                // Standard error is read while standard output is drained, so a tool that fills
+                // either pipe first never waits on the other.
+                Task<string> errortext = process.StandardError.ReadToEndAsync();
+                output = process.StandardOutput.ReadToEnd().Trim();
+                error = errortext.Result.Trim();
 
-            process.WaitForExit();
+                process.WaitForExit();
 
-            return process.ExitCode;
+                return process.ExitCode;
+            }
         }
 
         /// <summary>

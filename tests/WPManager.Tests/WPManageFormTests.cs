@@ -1,5 +1,7 @@
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml;
 using Xunit;
@@ -33,6 +35,15 @@ namespace WPManager.Tests
                 Assert.True(Directory.Exists(Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "WebParts")));
                 Assert.Equal(new object[] { "Parts.cab,http://one" }, TestEnv.Field<CheckedListBox>(form, "checkedListBoxWP").Items.Cast<object>());
             }
+
+            // A listing with more error text than a pipe holds still comes back.
+            string tool = Path.Combine(TestEnv.NewTempDir(), "stsadm");
+            File.WriteAllText(tool, "#!/bin/sh\nyes error | head -c 200000 >&2\necho Parts.cab,http://one\n");
+            Process.Start("chmod", "+x " + tool).WaitForExit();
+            Stsadm.StsadmPath = tool;
+            Task<string> listing = Task.Run(() => Listed());
+            Assert.True(listing.Wait(10000));
+            Assert.Equal("Parts.cab,http://one", listing.Result);
         }
 
         [Fact]
