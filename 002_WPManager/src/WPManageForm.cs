@@ -585,13 +585,22 @@ namespace WPManager
 			// Each newline-separated line of the listing becomes one checkable entry; a listing
 			// that ends with a newline also yields an empty last entry.
 			string[] items=wplist.Split('\n');
-			// Clearing first means repeated refreshes replace the list instead of stacking copies
-			// of the same entries.
-			checkedListBoxWP.Items.Clear();
-			for(int i=0;i<items.Length;i++)
+			// The list belongs to the window's thread, so the entries are filled in there; a window
+			// already closed gets none.
+			if(!this.IsHandleCreated)
 			{
-				checkedListBoxWP.Items.Add(items[i]);
+				return;
 			}
+			this.BeginInvoke(new MethodInvoker(delegate
+			{
+				// Clearing first means repeated refreshes replace the list instead of stacking copies
+				// of the same entries.
+				checkedListBoxWP.Items.Clear();
+				for(int i=0;i<items.Length;i++)
+				{
+					checkedListBoxWP.Items.Add(items[i]);
+				}
+			}));
 		}
 
 		private void buttonRefresh_Click(object sender, System.EventArgs e)

@@ -24,6 +24,8 @@ namespace WPManager.Tests
             string cab = TestEnv.EmptyFile("Parts.cab");
             string output, error;
             Assert.Equal(0, Stsadm.AddWebPartByCab(cab, false, true, "http://one", out output, out error));
+            // The listing thread must leave the window's controls to the window's own thread.
+            Control.CheckForIllegalCrossThreadCalls = true;
 
             using (WPManageForm form = TestEnv.OpenForm(TestEnv.NewTempDir()))
             {
@@ -34,6 +36,18 @@ namespace WPManager.Tests
                 Assert.NotNull(TestEnv.Field<PictureBox>(form, "pictureBoxLogo").Image);
                 Assert.True(Directory.Exists(Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "WebParts")));
                 Assert.Equal(new object[] { "Parts.cab,http://one" }, TestEnv.Field<CheckedListBox>(form, "checkedListBoxWP").Items.Cast<object>());
+
+                // Refresh, with the list on screen, fills it on the window's thread.
+                tabs.SelectedIndex = 1;
+                Stsadm.AddWebPartByCab(cab, false, true, "http://two", out output, out error);
+                TestEnv.Click(form, "buttonRefresh_Click");
+                CheckedListBox list = TestEnv.Field<CheckedListBox>(form, "checkedListBoxWP");
+                for (int i = 0; i < 100 && list.Items.Count < 2; i++)
+                {
+                    System.Threading.Thread.Sleep(50);
+                    Application.DoEvents();
+                }
+                Assert.Equal(new object[] { "Parts.cab,http://one", "Parts.cab,http://two" }, list.Items.Cast<object>());
             }
 
             // A listing with more error text than a pipe holds still comes back.
