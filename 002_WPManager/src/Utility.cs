@@ -42,7 +42,7 @@ namespace WPManager
         public static int MakeCab(string makefile, out string output)
         {
             Process process = new Process();
-            ProcessStartInfo startinfo = new ProcessStartInfo("makecab", "/f " + makefile);
+            ProcessStartInfo startinfo = new ProcessStartInfo("makecab", "/f \"" + makefile + "\"");
 
             startinfo.CreateNoWindow = true;
             startinfo.UseShellExecute = false;

@@ -40,6 +40,12 @@ namespace WPManager.Tests
             GenerateFile.GenerateWebpart((DWPControl)made.TabPages[1]);
             GenerateFile.GenerateManifest(asm, "Parts", new System.Collections.ArrayList { "Ns" }, resources, made.TabPages);
             GenerateFile.GenerateCab("Parts", made.TabPages, resources);
+            // A directive file whose path holds a space, as under Program Files, makes the same cab.
+            Directory.CreateDirectory("Web Parts");
+            File.Move("info.ddf", Path.Combine(dir, "Web Parts", "info.ddf"));
+            File.Delete("Parts.cab");
+            string cabOutput;
+            Assert.Equal(0, Utility.MakeCab(Path.Combine(dir, "Web Parts", "info.ddf"), out cabOutput));
 
             TabControl read = new TabControl();
             Assert.True(ExtractFile.ExtractFromCab(Path.Combine(dir, "Parts.cab"), dir, read));
