@@ -156,7 +156,7 @@ namespace WPManager {
       }
       XmlNode type = document.DocumentElement.SelectSingleNode("/webParts/tmp:webPart/tmp:metaData/tmp:type", nqm);
       typename = type.Attributes["name"].Value;
-      typename = typename.Substring(0, typename.IndexOf(","));
+      typename = typename.Split(',')[0];
     }
 
     private static void ExtractTitleDescFromDWP(string filename, out string typename, out string title, out string description)

@@ -269,7 +269,7 @@ namespace WPManager
             {
                 XmlNode node2 = xmldoc.DocumentElement.SelectSingleNode("/webParts/tmp:webPart/tmp:metaData/tmp:type", xmlns);
                 typename = node2.Attributes["name"].Value;
-                typename = typename.Substring(0, typename.IndexOf(","));
+                typename = typename.Split(',')[0];
             }
         }
 
