@@ -753,7 +753,7 @@ namespace WPManager
 				{
 					this.fileType=FileType.Assembly;
 					string asmInfo;
-					AppDomain ad;
+					AppDomain ad=null;
 					AssemblyLoader al;
 					try
 					{
@@ -768,6 +768,10 @@ namespace WPManager
 					}
 					catch
 					{
+						if(ad!=null)
+						{
+							AppDomain.Unload(ad);
+						}
 						MessageBox.Show("Invalid Assembly File.");
 						buttonAddRsc.Enabled=false;
 						buttonDelRsc.Enabled=false;
