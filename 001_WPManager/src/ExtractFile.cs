@@ -94,30 +94,33 @@ namespace WPManager {
         // 或者在solution的feature里
         // 存在多个feature,找每一个feature下的DWP，判断标识是否WebParts
         XmlNode features = document.DocumentElement.SelectSingleNode("/tmp:Solution/tmp:FeatureManifests", nqm);
-        foreach (XmlNode feature in features.ChildNodes)
+        if (features != null)
         {
-          string featurefile = feature.Attributes["Location"].Value;
-          string path = Path.GetDirectoryName(featurefile);
-          XmlDocument fdocument = new XmlDocument();
-          fdocument.Load(featurefile);
-          XmlNamespaceManager nqm2 = new XmlNamespaceManager(fdocument.NameTable);
-          nqm2.AddNamespace("tmp", "http://schemas.microsoft.com/sharepoint/");
-          XmlNode location = fdocument.DocumentElement.SelectSingleNode("/tmp:Feature/tmp:ElementManifests/tmp:ElementManifest", nqm2);
-          featurefile = location.Attributes["Location"].Value;
-          XmlDocument efdocument = new XmlDocument();
-          efdocument.Load(path + @"\" + featurefile);
-          // webpart 为Elements.xml中一个Module标识
-          foreach (XmlNode node in efdocument.DocumentElement.ChildNodes)
+          foreach (XmlNode feature in features.ChildNodes)
           {
-            if ((node.Name == "Module") && (node.Attributes["Name"] != null) && (node.Attributes["Name"].Value == "WebParts"))
+            string featurefile = feature.Attributes["Location"].Value;
+            string path = Path.GetDirectoryName(featurefile);
+            XmlDocument fdocument = new XmlDocument();
+            fdocument.Load(featurefile);
+            XmlNamespaceManager nqm2 = new XmlNamespaceManager(fdocument.NameTable);
+            nqm2.AddNamespace("tmp", "http://schemas.microsoft.com/sharepoint/");
+            XmlNode location = fdocument.DocumentElement.SelectSingleNode("/tmp:Feature/tmp:ElementManifests/tmp:ElementManifest", nqm2);
+            featurefile = location.Attributes["Location"].Value;
+            XmlDocument efdocument = new XmlDocument();
+            efdocument.Load(path + @"\" + featurefile);
+            // webpart 为Elements.xml中一个Module标识
+            foreach (XmlNode node in efdocument.DocumentElement.ChildNodes)
             {
-              foreach (XmlNode file in node.ChildNodes)
+              if ((node.Name == "Module") && (node.Attributes["Name"] != null) && (node.Attributes["Name"].Value == "WebParts"))
               {
-                if ((file.Name == "File") && (file.Attributes["Url"] != null))
+                foreach (XmlNode file in node.ChildNodes)
                 {
-                  string dwpfile = file.Attributes["Url"].Value;
-                  if (dwpfile.ToLower().EndsWith(".dwp") || dwpfile.ToLower().EndsWith(".webpart"))
-                    ExtractDWPFiles(path + @"\" + dwpfile, tabCtrl);
+                  if ((file.Name == "File") && (file.Attributes["Url"] != null))
+                  {
+                    string dwpfile = file.Attributes["Url"].Value;
+                    if (dwpfile.ToLower().EndsWith(".dwp") || dwpfile.ToLower().EndsWith(".webpart"))
+                      ExtractDWPFiles(path + @"\" + dwpfile, tabCtrl);
+                  }
                 }
               }
             }

@@ -169,52 +169,55 @@ namespace WPManager
                 }
 
                 XmlNode featurenode = xmldoc.DocumentElement.SelectSingleNode("/tmp:Solution/tmp:FeatureManifests", xmlns);
-                foreach (XmlNode child in featurenode.ChildNodes)
+                if (featurenode != null)
                 {
-                    string location = child.Attributes["Location"].Value;
-                    // Feature locations are relative to the extracted folder, while element
-                    // manifest and descriptor paths are relative to the feature's own directory,
-                    // and only the first ElementManifest is read. Example: Location
-                    // Clock\feature.xml gives path Clock, an ElementManifest elements.xml loads
-                    // Clock\elements.xml, and a File Url Clock.webpart loads Clock\Clock.webpart.
-                    string path = Path.GetDirectoryName(location);
-
-                    XmlDocument featuremenifest = new XmlDocument();
-                    featuremenifest.XmlResolver = null;
-                    featuremenifest.Load(location);
-
-                    XmlNamespaceManager tmp = new XmlNamespaceManager(featuremenifest.NameTable);
-                    tmp.AddNamespace("tmp", "http://schemas.microsoft.com/sharepoint/");
-
-                    XmlNode elementmanifest = featuremenifest.DocumentElement.SelectSingleNode("/tmp:Feature/tmp:ElementManifests/tmp:ElementManifest", tmp);
-
-                    location = elementmanifest.Attributes["Location"].Value;
-                    
-                    XmlDocument elmx = new XmlDocument();
-                    elmx.XmlResolver = null;
-                    elmx.Load(path + "\\" + location);
-
-                    foreach (XmlNode child2 in elmx.DocumentElement.ChildNodes)
+                    foreach (XmlNode child in featurenode.ChildNodes)
                     {
-                        if (child2.Name == "Module")
-                        {
-                            // Only the module named WebParts is searched, and only File entries
-                            // whose Url ends in .dwp or .webpart, in any case, become pages.
-                            if (child2.Attributes["Name"] != null && child2.Attributes["Name"].Value == "WebParts")
-                            {
-                                foreach (XmlNode child3 in child2.ChildNodes)
-                                {
-                                    if (child3.Name == "File" && child3.Attributes["Url"] != null)
-                                    {
-                                        string fileurl = child3.Attributes["Url"].Value;
+                        string location = child.Attributes["Location"].Value;
+                        // Feature locations are relative to the extracted folder, while element
+                        // manifest and descriptor paths are relative to the feature's own directory,
+                        // and only the first ElementManifest is read. Example: Location
+                        // Clock\feature.xml gives path Clock, an ElementManifest elements.xml loads
+                        // Clock\elements.xml, and a File Url Clock.webpart loads Clock\Clock.webpart.
+                        string path = Path.GetDirectoryName(location);
 
-                                        if (fileurl.ToLower().EndsWith(".dwp") || fileurl.ToLower().EndsWith(".webpart"))
+                        XmlDocument featuremenifest = new XmlDocument();
+                        featuremenifest.XmlResolver = null;
+                        featuremenifest.Load(location);
+
+                        XmlNamespaceManager tmp = new XmlNamespaceManager(featuremenifest.NameTable);
+                        tmp.AddNamespace("tmp", "http://schemas.microsoft.com/sharepoint/");
+
+                        XmlNode elementmanifest = featuremenifest.DocumentElement.SelectSingleNode("/tmp:Feature/tmp:ElementManifests/tmp:ElementManifest", tmp);
+
+                        location = elementmanifest.Attributes["Location"].Value;
+                    
+                        XmlDocument elmx = new XmlDocument();
+                        elmx.XmlResolver = null;
+                        elmx.Load(path + "\\" + location);
+
+                        foreach (XmlNode child2 in elmx.DocumentElement.ChildNodes)
+                        {
+                            if (child2.Name == "Module")
+                            {
+                                // Only the module named WebParts is searched, and only File entries
+                                // whose Url ends in .dwp or .webpart, in any case, become pages.
+                                if (child2.Attributes["Name"] != null && child2.Attributes["Name"].Value == "WebParts")
+                                {
+                                    foreach (XmlNode child3 in child2.ChildNodes)
+                                    {
+                                        if (child3.Name == "File" && child3.Attributes["Url"] != null)
                                         {
-                                            ExtractDWPFiles(path + "\\" + fileurl, tabCtrl);
+                                            string fileurl = child3.Attributes["Url"].Value;
+
+                                            if (fileurl.ToLower().EndsWith(".dwp") || fileurl.ToLower().EndsWith(".webpart"))
+                                            {
+                                                ExtractDWPFiles(path + "\\" + fileurl, tabCtrl);
+                                            }
                                         }
                                     }
-                                }
-                            }                        
+                                }                        
+                            }
                         }
                     }
                 }

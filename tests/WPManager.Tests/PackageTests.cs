@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using Xunit;
@@ -73,6 +74,18 @@ namespace WPManager.Tests
             TabControl read = new TabControl();
             Assert.True(ExtractFile.ExtractFromSolution(Path.Combine(dir, "Parts.wsp"), dir, read));
             Assert.Equal(new[] { "Ns.Clock|Clock|Time|SharePoint", "Ns.Weather|Weather|Rain|AspDotNet" }, Pages(read));
+
+            // A solution with no feature opens, with no page; a failure would wait on its message box.
+            string bare = Path.Combine(dir, "bare");
+            Directory.CreateDirectory(bare);
+            File.WriteAllText(Path.Combine(bare, "Manifest.xml"), "<Solution " + sp + "><Assemblies><Assembly Location='Parts.dll'/></Assemblies></Solution>");
+            Process.Start(new ProcessStartInfo("gcab", "--create Bare.wsp Manifest.xml") { WorkingDirectory = bare, UseShellExecute = false }).WaitForExit();
+            TabControl none = new TabControl();
+            bool opened = false;
+            Thread open = new Thread(() => opened = ExtractFile.ExtractFromSolution(Path.Combine(bare, "Bare.wsp"), dir, none)) { IsBackground = true };
+            open.Start();
+            Assert.True(open.Join(10000) && opened);
+            Assert.Empty(none.TabPages);
         }
     }
 }
