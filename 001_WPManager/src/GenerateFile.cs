@@ -2,6 +2,7 @@
 
 using System.Collections;
 using System.IO;
+using System.Security;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
@@ -18,8 +19,8 @@ namespace WPManager
                 @"<?xml version=""1.0""?><WebPart xmlns=""http://schemas.microsoft.com/WebPart/v2"">" +
                 @"<Title>[Title]</Title><Description>[Description]</Description>" +
                 @"<Assembly>[Assembly]</Assembly><TypeName>[TypeName]</TypeName></WebPart>");
-            sb.Replace("[Title]", dwp.WebPartTitle);
-            sb.Replace("[Description]", dwp.WebPartDescription);
+            sb.Replace("[Title]", SecurityElement.Escape(dwp.WebPartTitle));
+            sb.Replace("[Description]", SecurityElement.Escape(dwp.WebPartDescription));
             sb.Replace("[Assembly]", dwp.FullAsmName);
             sb.Replace("[TypeName]", dwp.FullName);
 
@@ -41,10 +42,10 @@ namespace WPManager
                 @"<properties><property name=""Title"" type=""string"">[Title]</property>" +
                 @"<property name=""Description"" type=""string"">[Description]</property>" +
                 @"</properties></data></webPart></webParts>");
-            sb.Replace("[Title]", dwp.WebPartTitle);
-            sb.Replace("[Description]", dwp.WebPartDescription);
+            sb.Replace("[Title]", SecurityElement.Escape(dwp.WebPartTitle));
+            sb.Replace("[Description]", SecurityElement.Escape(dwp.WebPartDescription));
             sb.Replace("[Assembly]", dwp.FullName + ", " + dwp.FullAsmName);
-            sb.Replace("[msg]", "Cannot import " + dwp.WebPartTitle + " Web Part.");
+            sb.Replace("[msg]", SecurityElement.Escape("Cannot import " + dwp.WebPartTitle + " Web Part."));
 
             XmlDocument document = new XmlDocument();
             document.LoadXml(sb.ToString());
