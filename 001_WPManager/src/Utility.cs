@@ -7,7 +7,7 @@ namespace WPManager {
   {
     public static void GotoEnd(TextBox tb)
     {
-      tb.SelectionStart = tb.Text.Length - 1;
+      tb.SelectionStart = Math.Max(0, tb.Text.Length - 1);
       tb.ScrollToCaret();
       Application.DoEvents();
     }
@@ -35,7 +35,7 @@ namespace WPManager {
     public static int MakeCab(string makefile, out string output)
     {
       Process pro = new Process();
-      ProcessStartInfo proInfo = new ProcessStartInfo("makecab", "/f " + makefile);
+      ProcessStartInfo proInfo = new ProcessStartInfo("makecab", "/f " + QuoteArgument(makefile));
       proInfo.CreateNoWindow = true;
       proInfo.UseShellExecute = false;
       proInfo.RedirectStandardOutput = true;
