@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Threading.Tasks;
 
 namespace WPManager {
   public class Stsadm
@@ -8,19 +9,23 @@ namespace WPManager {
 
     private static int Run(string args, out string output, out string error)
     {
-      Process pro = new Process();
-      ProcessStartInfo proInfo = new ProcessStartInfo(StsadmPath, args);
-      proInfo.UseShellExecute = false;
-      proInfo.RedirectStandardOutput = true;
-      proInfo.RedirectStandardError = true;
-      proInfo.WindowStyle = ProcessWindowStyle.Hidden;
-      proInfo.CreateNoWindow = true;
-      pro.StartInfo = proInfo;
-      pro.Start();
-      output = pro.StandardOutput.ReadToEnd().Trim();
-      error = pro.StandardError.ReadToEnd().Trim();
-      pro.WaitForExit();
-      return pro.ExitCode;
+      using (Process pro = new Process())
+      {
+        ProcessStartInfo proInfo = new ProcessStartInfo(StsadmPath, args);
+        proInfo.UseShellExecute = false;
+        proInfo.RedirectStandardOutput = true;
+        proInfo.RedirectStandardError = true;
+        proInfo.WindowStyle = ProcessWindowStyle.Hidden;
+        proInfo.CreateNoWindow = true;
+        pro.StartInfo = proInfo;
+        pro.Start();
+        // stderr is read while stdout drains, so a tool that fills either pipe first never waits.
+        Task<string> errorText = pro.StandardError.ReadToEndAsync();
+        output = pro.StandardOutput.ReadToEnd().Trim();
+        error = errorText.Result.Trim();
+        pro.WaitForExit();
+        return pro.ExitCode;
+      }
     }
 
     public static int ListWebParts(out string output, out string error)
