@@ -1,7 +1,6 @@
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml;
 using Xunit;
@@ -55,9 +54,11 @@ namespace WPManager.Tests
             File.WriteAllText(tool, "#!/bin/sh\nyes error | head -c 200000 >&2\necho Parts.cab,http://one\n");
             Process.Start("chmod", "+x " + tool).WaitForExit();
             Stsadm.StsadmPath = tool;
-            Task<string> listing = Task.Run(() => Listed());
-            Assert.True(listing.Wait(10000));
-            Assert.Equal("Parts.cab,http://one", listing.Result);
+            string listed = null;
+            System.Threading.Thread listing = new System.Threading.Thread(() => listed = Listed()) { IsBackground = true };
+            listing.Start();
+            Assert.True(listing.Join(10000));
+            Assert.Equal("Parts.cab,http://one", listed);
         }
 
         [Fact]
