@@ -1,7 +1,6 @@
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using Xunit;
@@ -82,9 +81,7 @@ namespace WPManager.Tests
             Process.Start(new ProcessStartInfo("gcab", "--create Bare.wsp Manifest.xml") { WorkingDirectory = bare, UseShellExecute = false }).WaitForExit();
             TabControl none = new TabControl();
             bool opened = false;
-            Thread open = new Thread(() => opened = ExtractFile.ExtractFromSolution(Path.Combine(bare, "Bare.wsp"), dir, none)) { IsBackground = true };
-            open.Start();
-            Assert.True(open.Join(10000) && opened);
+            Assert.True(TestEnv.EndsInTime(() => opened = ExtractFile.ExtractFromSolution(Path.Combine(bare, "Bare.wsp"), dir, none)) && opened);
             Assert.Empty(none.TabPages);
         }
     }

@@ -82,13 +82,26 @@ namespace WPManager.Tests
             form.Show();
             SetField(form, "cabPath", dir);
             SetField(form, "logFileName", Path.Combine(dir, "manage.log"));
-            CheckedListBox list = Field<CheckedListBox>(form, "checkedListBoxWP");
-            for (int i = 0; i < 100 && list.Items.Count == 0; i++)
+            WaitForItems(Field<CheckedListBox>(form, "checkedListBoxWP"), 1);
+            return form;
+        }
+
+        /// <summary>Lets the window's thread run until the list holds count entries, or 5 s pass.</summary>
+        public static void WaitForItems(CheckedListBox list, int count)
+        {
+            for (int i = 0; i < 100 && list.Items.Count < count; i++)
             {
                 Thread.Sleep(50);
                 Application.DoEvents();
             }
-            return form;
+        }
+
+        /// <summary>Whether work, run on a thread of its own, ends within 10 s.</summary>
+        public static bool EndsInTime(ThreadStart work)
+        {
+            Thread thread = new Thread(work) { IsBackground = true };
+            thread.Start();
+            return thread.Join(10000);
         }
 
         /// <summary>Compiles Data/Parts.cs, the sample web part assembly, into dir.</summary>

@@ -41,11 +41,7 @@ namespace WPManager.Tests
                 Stsadm.AddWebPartByCab(cab, false, true, "http://two", out output, out error);
                 TestEnv.Click(form, "buttonRefresh_Click");
                 CheckedListBox list = TestEnv.Field<CheckedListBox>(form, "checkedListBoxWP");
-                for (int i = 0; i < 100 && list.Items.Count < 2; i++)
-                {
-                    System.Threading.Thread.Sleep(50);
-                    Application.DoEvents();
-                }
+                TestEnv.WaitForItems(list, 2);
                 Assert.Equal(new object[] { "Parts.cab,http://one", "Parts.cab,http://two" }, list.Items.Cast<object>());
             }
 
@@ -55,9 +51,7 @@ namespace WPManager.Tests
             Process.Start("chmod", "+x " + tool).WaitForExit();
             Stsadm.StsadmPath = tool;
             string listed = null;
-            System.Threading.Thread listing = new System.Threading.Thread(() => listed = Listed()) { IsBackground = true };
-            listing.Start();
-            Assert.True(listing.Join(10000));
+            Assert.True(TestEnv.EndsInTime(() => listed = Listed()));
             Assert.Equal("Parts.cab,http://one", listed);
         }
 
