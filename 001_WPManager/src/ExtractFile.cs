@@ -11,7 +11,7 @@ namespace WPManager {
     public static bool ExtractFromCab(string cabfile, string tmpPath, TabControl tabCtrl)
     {
       string name = Path.GetFileNameWithoutExtension(cabfile);
-      Utility.ExtracCab(cabfile, tmpPath + @"\" + name);
+      Utility.ExtractCab(cabfile, tmpPath + @"\" + name);
       if (Directory.Exists(tmpPath + @"\" + name))
         Directory.SetCurrentDirectory(tmpPath + @"\" + name);
       else
@@ -67,7 +67,7 @@ namespace WPManager {
     public static bool ExtractFromSolution(string cabfile, string tmpPath, TabControl tabCtrl)
     {
       string name = Path.GetFileNameWithoutExtension(cabfile);
-      Utility.ExtracCab(cabfile, tmpPath + @"\" + name);
+      Utility.ExtractCab(cabfile, tmpPath + @"\" + name);
       if (Directory.Exists(tmpPath + @"\" + name))
         Directory.SetCurrentDirectory(tmpPath + @"\" + name);
       else

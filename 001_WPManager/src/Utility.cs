@@ -46,7 +46,7 @@ namespace WPManager {
       return pro.ExitCode;
     }
 
-    public static void ExtracCab(string cabfile, string path)
+    public static void ExtractCab(string cabfile, string path)
     {
       Process pro = new Process();
       ProcessStartInfo proInfo = new ProcessStartInfo("extrac32", "/Y /E /L " + QuoteArgument(path) + " " + QuoteArgument(cabfile));

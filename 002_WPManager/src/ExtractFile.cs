@@ -25,7 +25,7 @@ namespace WPManager
         {
             string filename = Path.GetFileNameWithoutExtension(cabfile);
 
-            Utility.ExtracCab(cabfile, tmpPath + "\\" + filename);
+            Utility.ExtractCab(cabfile, tmpPath + "\\" + filename);
             // extrac32 gives no result here, so the existence of the target folder is the only
             // sign that anything was unpacked.
             if (Directory.Exists(tmpPath + "\\" + filename))
@@ -130,7 +130,7 @@ namespace WPManager
         {
             string filename = Path.GetFileNameWithoutExtension(cabfile);
 
-            Utility.ExtracCab(cabfile, tmpPath + "\\" + filename);
+            Utility.ExtractCab(cabfile, tmpPath + "\\" + filename);
             if (Directory.Exists(tmpPath + "\\" + filename))
             {
                 Directory.SetCurrentDirectory(tmpPath + "\\" + filename);

@@ -58,7 +58,7 @@ namespace WPManager
             return process.ExitCode;
         }
 
-        public static void ExtracCab(string cabfile, string path)
+        public static void ExtractCab(string cabfile, string path)
         {
             Process process = new Process();
             // Unpacks every file in cabfile into the path folder, overwriting existing files
