@@ -181,14 +181,14 @@ namespace WPManager
                         // Clock\elements.xml, and a File Url Clock.webpart loads Clock\Clock.webpart.
                         string path = Path.GetDirectoryName(location);
 
-                        XmlDocument featuremenifest = new XmlDocument();
-                        featuremenifest.XmlResolver = null;
-                        featuremenifest.Load(location);
+                        XmlDocument featuremanifest = new XmlDocument();
+                        featuremanifest.XmlResolver = null;
+                        featuremanifest.Load(location);
 
-                        XmlNamespaceManager tmp = new XmlNamespaceManager(featuremenifest.NameTable);
+                        XmlNamespaceManager tmp = new XmlNamespaceManager(featuremanifest.NameTable);
                         tmp.AddNamespace("tmp", "http://schemas.microsoft.com/sharepoint/");
 
-                        XmlNode elementmanifest = featuremenifest.DocumentElement.SelectSingleNode("/tmp:Feature/tmp:ElementManifests/tmp:ElementManifest", tmp);
+                        XmlNode elementmanifest = featuremanifest.DocumentElement.SelectSingleNode("/tmp:Feature/tmp:ElementManifests/tmp:ElementManifest", tmp);
 
                         location = elementmanifest.Attributes["Location"].Value;
                     

@@ -553,8 +553,8 @@ namespace WPManager
             // Builds the expected path of the admin command-line tool from the Program Files
             // environment variable; if no file is there, a message is shown and the form never
             // opens.
-            string stsamdPath = System.Environment.GetEnvironmentVariable("programfiles") + "\\Common Files\\Microsoft Shared\\web server extensions\\12\\BIN\\stsadm.exe";
-			System.IO.FileInfo file=new System.IO.FileInfo(stsamdPath);
+            string stsadmPath = System.Environment.GetEnvironmentVariable("programfiles") + "\\Common Files\\Microsoft Shared\\web server extensions\\12\\BIN\\stsadm.exe";
+			System.IO.FileInfo file=new System.IO.FileInfo(stsadmPath);
 			if(!file.Exists)
 			{
 				MessageBox.Show("Cannot Find WSSv3 or MOSS Environment.");
