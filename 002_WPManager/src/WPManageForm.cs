@@ -646,7 +646,7 @@ namespace WPManager
 
 			textBoxOutputDel.Text="";
 			string log="";
-			bool bSuccess=false;
+			bool bFailed=false;
 			foreach(object item in checkedListBoxWP.CheckedItems)
 			{
 				string strItem=item.ToString();
@@ -659,11 +659,11 @@ namespace WPManager
 				
 				string output,err;
 				int ret=Stsadm.DeleteWebPart(strItem,out output,out err);
-				// A nonzero return code sets bSuccess and puts the error text into the log instead
+				// A nonzero return code sets bFailed and puts the error text into the log instead
 				// of the output. The loop still goes on with the remaining checked entries.
 				if(ret!=0)
 				{
-					bSuccess=true;
+					bFailed=true;
 					log+=err;
 				}
 				else
@@ -674,13 +674,13 @@ namespace WPManager
 				Utility.GotoEnd(this.textBoxOutputDel);
 				
 			}
-			// bSuccess is checked only after the loop, so the incomplete-uninstall notice appears
+			// bFailed is checked only after the loop, so the incomplete-uninstall notice appears
 			// once however many entries returned nonzero.
-			if(bSuccess)
+			if(bFailed)
 			{
-				string successMsg="\r\nUninstallation was not successful completely.";
-				log+=successMsg;
-				textBoxOutputDel.Text+=successMsg;
+				string failureMsg="\r\nUninstallation was not successful completely.";
+				log+=failureMsg;
+				textBoxOutputDel.Text+=failureMsg;
 				Utility.GotoEnd(this.textBoxOutputDel);
 			}
 			// The list is refreshed and the collected text logged whether or not every uninstall
@@ -981,9 +981,9 @@ namespace WPManager
 
                 int ret;
                 string err;
-                bool bSkiped = false;
+                bool bSkipped = false;
                 // Cab and assembly both go through AddWebPartByCab. A solution is first added and
-                // is deployed only if adding returned 0, and bSkiped records that adding failed so
+                // is deployed only if adding returned 0, and bSkipped records that adding failed so
                 // that no rollback is tried.
                 if (fileType == FileType.Cab || fileType == FileType.Assembly)
                     ret = Stsadm.AddWebPartByCab(cab, this.radioButtonGAC.Checked, this.radioButtonOneSite.Checked, this.textBoxSite.Text, out msg, out err);
@@ -1002,7 +1002,7 @@ namespace WPManager
                     }
                     else
                     {
-                        bSkiped = true;
+                        bSkipped = true;
                     }
                 }
 
@@ -1018,7 +1018,7 @@ namespace WPManager
 
                     // Rollback deletes the solution only when it was added but its deployment
                     // returned nonzero.
-                    if (!bSkiped && fileType == FileType.Solution)
+                    if (!bSkipped && fileType == FileType.Solution)
                     {
                         this.textBoxOutputIns.Text += "\r\nRoll back operation...";
                         Utility.GotoEnd(this.textBoxOutputIns);
