@@ -33,10 +33,10 @@ namespace WPManager
 
         private System.ComponentModel.Container components = null;
 
-        public DWPControl(string fan, XmlNode node)
+        public DWPControl(string fullAsmName, XmlNode node)
         {
             InitializeComponent();
-            fullasmname = fan;
+            fullasmname = fullAsmName;
             fullname = node.Attributes["FullName"].Value;
             nspace = node.Attributes["Namespace"].Value;
             WebPartTitle = node.Attributes["Name"].Value;

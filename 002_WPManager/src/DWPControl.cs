@@ -15,14 +15,14 @@ namespace WPManager
 	public class DWPControl : TabPage
 	{   
         /// <summary>
-        /// fan is the assembly full name. The title and the tab text start as the short type name,
-        /// and any Style other than SharePoint counts as ASP.NET.
+        /// fullAsmName is the assembly full name. The title and the tab text start as the short
+        /// type name, and any Style other than SharePoint counts as ASP.NET.
         /// </summary>
-        public DWPControl(string fan, XmlNode node)
+        public DWPControl(string fullAsmName, XmlNode node)
 		{
 			InitializeComponent();
 
-            this.fullasmname = fan;
+            this.fullasmname = fullAsmName;
             this.fullname = node.Attributes["FullName"].Value;
             this.nspace = node.Attributes["Namespace"].Value;
 			this.WebPartTitle = node.Attributes["Name"].Value;
