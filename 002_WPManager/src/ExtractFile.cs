@@ -269,11 +269,9 @@ namespace WPManager
                 }
             }
 
-            {
-                XmlNode node2 = xmldoc.DocumentElement.SelectSingleNode("/webParts/tmp:webPart/tmp:metaData/tmp:type", xmlns);
-                typename = node2.Attributes["name"].Value;
-                typename = typename.Split(',')[0];
-            }
+            XmlNode typenode = xmldoc.DocumentElement.SelectSingleNode("/webParts/tmp:webPart/tmp:metaData/tmp:type", xmlns);
+            typename = typenode.Attributes["name"].Value;
+            typename = typename.Split(',')[0];
         }
 
         /// <summary>
